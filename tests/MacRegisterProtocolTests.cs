@@ -29,11 +29,11 @@ namespace MacRegister.Tests
                     new object[] { "Iobox", 1, 1, "IOBOX", 0, 99, 4 },
                     new object[] { "E", 1, 1, "GHA", 10, 12, 5 },
                 };
+                string[] names = { "$code", "$type", "$gas", "$prefix", "$min", "$max", "$order" };
                 foreach (object[] line in lines)
                 {
                     SqliteCommand insert = new SqliteCommand("INSERT INTO DataLine (ValueCode, ValueType, GasType, VersionPrefix, MinVersion, MaxVersion, Volgorde) " +
                                                              "VALUES ($code, $type, $gas, $prefix, $min, $max, $order);", cnn);
-                    string[] names = { "$code", "$type", "$gas", "$prefix", "$min", "$max", "$order" };
                     for (int i = 0; i < names.Length; i++)
                     {
                         insert.Parameters.AddWithValue(names[i], line[i]);
