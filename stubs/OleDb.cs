@@ -75,29 +75,16 @@ namespace System.Data.OleDb
         }
 
         /// <summary>
-        /// Gives each '?' outside quotes its position, as '?1', '?2' and so on, since SQLite binds
-        /// a nameless '?' by name alone.
+        /// Gives each '?' its position, as '?1', '?2' and so on, since SQLite binds a nameless '?'
+        /// by name alone.
         /// </summary>
         private static string Numbered(string sql)
         {
-            StringBuilder numbered = new StringBuilder();
-            int position = 0;
-            char quote = '\0';
-            foreach (char c in sql)
+            string[] parts = sql.Split('?');
+            StringBuilder numbered = new StringBuilder(parts[0]);
+            for (int i = 1; i < parts.Length; i++)
             {
-                if (quote == '\0' && (c == '\'' || c == '"'))
-                {
-                    quote = c;
-                }
-                else if (c == quote)
-                {
-                    quote = '\0';
-                }
-                numbered.Append(c);
-                if (c == '?' && quote == '\0')
-                {
-                    numbered.Append(++position);
-                }
+                numbered.Append("?" + i + parts[i]);
             }
             return numbered.ToString();
         }
