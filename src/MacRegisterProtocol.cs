@@ -52,7 +52,7 @@ namespace MacRegister
             try
             {
                 // Example: 'GHA-1.05' gives prefix 'GHA' and number '1.05'; a string without '-'
-                // throws on the next line, so the prefix stays set and the number stays 0.
+                // throws on the next line.
                 versionprefix = splitted[0].ToString();
                 versionnumber = splitted[1].ToString();
 
@@ -81,6 +81,9 @@ namespace MacRegister
             }
             catch
             {
+                // A version that can't be read, such as 'GHA' or 'GHA-1.5', gives the same empty
+                // table as an empty version, not the rows of version 0.
+                return new DataTable();
             }
 
             //Connect

@@ -74,16 +74,18 @@ namespace MacRegister.Tests
             Assert.Equal(new[] { "RV", "SP" }, table.Rows.Cast<DataRow>().Select(row => (string)row["Command"]).OrderBy(c => c));
         }
 
-        [Fact]
-        public void GetProtocolWithAnEmptyVersionGivesATableWithoutColumns()
+        [Theory]
+        [InlineData("")]
+        [InlineData("GHA")]
+        [InlineData("GHA-1.5")]
+        public void GetProtocolWithAnEmptyOrUnreadableVersionGivesATableWithoutColumns(string version)
         {
-            Assert.Empty(new MacRegisterProtocol().GetProtocol(1, "").Columns);
+            Assert.Empty(new MacRegisterProtocol().GetProtocol(1, version).Columns);
         }
 
         [Theory]
         [InlineData("IOBOX-2.10", "E")]
         [InlineData("GHA-12", "E")]
-        [InlineData("GHA", "A")]
         public void GetProtocolReadsPrefixAndVersion(string version, string valueCode)
         {
             Assert.Equal(new[] { valueCode }, ValueCodes(new MacRegisterProtocol().GetProtocol(1, version)));
