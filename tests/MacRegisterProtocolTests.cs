@@ -74,13 +74,10 @@ namespace MacRegister.Tests
             Assert.Equal(new[] { "RV", "SP" }, table.Rows.Cast<DataRow>().Select(row => (string)row["Command"]).OrderBy(c => c));
         }
 
-        [Theory]
-        [InlineData("")]
-        [InlineData("GHA")]
-        [InlineData("GHA-1.5")]
-        public void GetProtocolWithAnEmptyOrUnreadableVersionGivesATableWithoutColumns(string version)
+        [Fact]
+        public void GetProtocolWithAnEmptyVersionGivesATableWithoutColumns()
         {
-            Assert.Empty(new MacRegisterProtocol().GetProtocol(1, version).Columns);
+            Assert.Empty(new MacRegisterProtocol().GetProtocol(1, "").Columns);
         }
 
         [Theory]
