@@ -53,8 +53,8 @@ namespace MacRegister
             {
                 // Example: 'GHA-1.05' gives prefix 'GHA' and number '1.05'; a string without '-'
                 // throws on the next line.
-                versionprefix = splitted[0].ToString();
-                versionnumber = splitted[1].ToString();
+                versionprefix = splitted[0];
+                versionnumber = splitted[1];
 
                 // IOBOX devices are matched against the GHA rows, so their prefix is swapped
                 // before the query.
