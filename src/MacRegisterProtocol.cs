@@ -24,7 +24,7 @@ namespace MacRegister
             //Build the connection string to the database
             string path = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
             // Resolved against the entry assembly's folder, not the current working directory.
-            path = System.IO.Path.Combine(path, "MacRegister.emsdb");
+            path = Path.Combine(path, "MacRegister.emsdb");
             connstr = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + path;        
         }
 
